@@ -1,0 +1,9 @@
+namespace WinForm.Core.Menu;
+
+/// <summary>
+/// The application's menu manager, implemented by the caller and handed to each module's
+/// RegisterViews.
+/// </summary>
+public interface IMenuManager
+{
+}
