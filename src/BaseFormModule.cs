@@ -79,21 +79,19 @@ public abstract class BaseFormModule<T> : IFormModule where T : BaseFormModule<T
         Logger.Info("Initializing module: " + ModuleName);
         try
         {
-            // Progress events always go to the global EventCenter.Instance, whatever
-            // config.EventCenter holds.
-            Core.EventCenter.Instance.Publish(GenEventName(ModuleAction.Init, ModuleActionState.Ready), null);
+            Events.Publish(GenEventName(ModuleAction.Init, ModuleActionState.Ready), null);
             // Tables are created before views are registered, so views can rely on them existing.
             InitTables();
             RegisterViews(MenuManager);
             Logger.Info("Module " + ModuleName + " initialized successfully");
 
-            Core.EventCenter.Instance.Publish(GenEventName(ModuleAction.Init,ModuleActionState.Succeed),
+            Events.Publish(GenEventName(ModuleAction.Init,ModuleActionState.Succeed),
                 null);
         }
         catch (Exception ex)
         {
             Logger.Error(ex, "Failed to initialize module " + ModuleName);
-            Core.EventCenter.Instance.Publish(GenEventName(ModuleAction.Init,
+            Events.Publish(GenEventName(ModuleAction.Init,
                 ModuleActionState.Failed), ex);
             // Rethrown after the Failed event, so ModuleManager stops before initializing later
             // modules.

@@ -18,6 +18,9 @@ public class ModuleTests
     /// <summary>What the modules, the manager and the event center did, in order, in one test.</summary>
     private static readonly List<string> Calls = new List<string>();
 
+    /// <summary>The event center the test config is given, not the global one.</summary>
+    private static readonly IEventCenter GivenEvents = (IEventCenter)Activator.CreateInstance(typeof(EventCenter), true);
+
     private abstract class RecordingModule<T> : BaseFormModule<T> where T : RecordingModule<T>, new()
     {
         protected RecordingModule()
@@ -25,7 +28,7 @@ public class ModuleTests
             foreach (ModuleActionState state in Enum.GetValues(typeof(ModuleActionState)))
             {
                 var name = GenEventName(ModuleAction.Init, state);
-                EventCenter.Instance.Subscribe(name, args => Calls.Add(name + (args is Exception e ? ":" + e.Message : "")));
+                GivenEvents.Subscribe(name, args => Calls.Add(name + (args is Exception e ? ":" + e.Message : "")));
             }
         }
 
@@ -68,7 +71,7 @@ public class ModuleTests
         logging.AddRuleForAllLevels(_log);
         factory.Configuration = logging;
         _config = new ModuleConfigurationBuilder().WithDatabase(new Sugar()).WithMenuManager(Menu)
-            .WithLogger(factory.GetLogger("test")).Build();
+            .WithLogger(factory.GetLogger("test")).WithEventCenter(GivenEvents).Build();
         _manager.OnModuleSettingsInitialized += m => Calls.Add("Initialized:" + m.GetType().Name);
         _manager.OnModuleSettingsRegistered += m => Calls.Add("Registered:" + m.GetType().Name);
         _manager.OnAllModuleSettingsRegistered += () => Calls.Add("AllRegistered");
