@@ -46,20 +46,20 @@ public abstract class BaseFormModule<T> : IFormModule where T : BaseFormModule<T
         }
     }
 
-    protected void Exposed(string name, object t)
+    protected void Exposed(string name, object value)
     {
-       ExposedValues[name] = t;
+        ExposedValues[name] = value;
     }
 
-    public T1 GetExposed<T1>(string name)
+    public TValue GetExposed<TValue>(string name)
     {
         if (ExposedValues.TryGetValue(name, out var value))
         {
             // A missing name returns default (null or zero), but a stored value of another type
             // throws InvalidCastException.
-            return (T1)value;
+            return (TValue)value;
         }
-        return default(T1);
+        return default(TValue);
     }
 
     protected NLog.ILogger Logger { get; private set; }
@@ -99,9 +99,9 @@ public abstract class BaseFormModule<T> : IFormModule where T : BaseFormModule<T
         }
     }
 
-    public string GenEventName(ModuleAction a,ModuleActionState eventState)
+    public string GenEventName(ModuleAction action,ModuleActionState eventState)
     {
         // For example, ModuleName "Alarm" with Init and Succeed gives "module.Alarm.Init.Succeed".
-        return $"module.{ModuleName}.{a}.{eventState}";
+        return $"module.{ModuleName}.{action}.{eventState}";
     }
 }
