@@ -88,11 +88,10 @@ public class ModuleTests
         Assert.Same(EventCenter.Instance, defaults.EventCenter);
 
         var logger = LogManager.GetLogger("given");
-        var events = (IEventCenter)Activator.CreateInstance(typeof(EventCenter), true);
         var given = new ModuleConfigurationBuilder().WithDatabase(sugar).WithMenuManager(Menu)
-            .WithLogger(logger).WithEventCenter(events).Build();
+            .WithLogger(logger).WithEventCenter(GivenEvents).Build();
         Assert.Same(logger, given.Logger);
-        Assert.Same(events, given.EventCenter);
+        Assert.Same(GivenEvents, given.EventCenter);
     }
 
     [Fact]
